@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Hotkey_Config
+{
+    public partial class App : Application
+    {
+    }
+}
