@@ -134,7 +134,7 @@ namespace Hotkey_Config
                 {
                     switch (hotkey.Type)
                     {
-                        case Hotkey.HotkeyType.DisabledKey:
+                        case Hotkey.HotkeyType.Disabled:
                             foreach (int key in hotkey.DisabledKey.DisabledKeyInfo)
                             {
                                 // The low byte of the key holds the key value and the higher bits

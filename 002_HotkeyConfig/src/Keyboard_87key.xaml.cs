@@ -184,10 +184,6 @@ namespace Hotkey_Config
             {
                 switch (m_Hotkey.Type)
                 {
-                    // Key-type hotkeys get no hover preview; their disabled keys are coloured on
-                    // click instead.
-                    case Data.Hotkey.HotkeyType.Key:
-                        break;
                     case Data.Hotkey.HotkeyType.Macro:
                         kb.RectBackground = __COLOR_BRUSH_MACRO__;
                         break;
@@ -223,10 +219,10 @@ namespace Hotkey_Config
                 //draw keyboard
                 foreach (Data.Hotkey hotkeyInProfile in m_Setting.Profiles[m_Setting.SelectedProfileIndex].Hotkeys)
                 {
-                    // A non-Key hotkey colours its own key, while a Key-type hotkey colours each
+                    // A non-Disabled hotkey colours its own key, while a Disabled hotkey colours each
                     // of its disabled keys. Keys outside the map are skipped. SelectedProfileIndex
                     // must be a valid index into Profiles.
-                    if (hotkeyInProfile.Type != Data.Hotkey.HotkeyType.Key)
+                    if (hotkeyInProfile.Type != Data.Hotkey.HotkeyType.Disabled)
                     {
                         if (m_MapKeyInfoToKbLayout.ContainsKey(hotkeyInProfile.HotkeyKeyCode.GetFlagAndValue()))
                         {
@@ -284,17 +280,11 @@ namespace Hotkey_Config
         private void UI_ChangeKbLayoutColor(uint newHotkeyInfo, Data.Hotkey.HotkeyType hotkeyType)
         {
             // Tag true marks a key as coloured by an assignment, so hover and mouse leave do not
-            // touch it. The Key and default branches drop the mark again.
+            // touch it. The default branch drops the mark again.
             m_MapKeyInfoToKbLayout[newHotkeyInfo].Tag = true;
 
             switch (hotkeyType)
             {
-                case Hotkey_Config.Data.Hotkey.HotkeyType.Key:
-                    m_MapKeyInfoToKbLayout[newHotkeyInfo].RectBackground = __COLOR_BRUSH_DEFAULT__;
-                    m_MapKeyInfoToKbLayout[newHotkeyInfo].uxTextTextBlock.Foreground = __COLOR_BRUSH_WHITE__;
-                    m_MapKeyInfoToKbLayout[newHotkeyInfo].ChangeButtonStyle = KeyButton.ButtonStyle.normal;
-                    m_MapKeyInfoToKbLayout[newHotkeyInfo].Tag = null;
-                    break;
                 case Hotkey_Config.Data.Hotkey.HotkeyType.Macro:
                     m_MapKeyInfoToKbLayout[newHotkeyInfo].RectBackground = __COLOR_BRUSH_MACRO__;
                     m_MapKeyInfoToKbLayout[newHotkeyInfo].uxTextTextBlock.Foreground = __COLOR_BRUSH_MACRO__;
@@ -366,11 +356,11 @@ namespace Hotkey_Config
 
         private bool ExistInDisabledKey(uint KeyInfo)
         {
-            // The loop returns at the first hotkey of type Key, so only that hotkey's disabled
+            // The loop returns at the first hotkey of type Disabled, so only that hotkey's disabled
             // keys are checked.
             foreach (Data.Hotkey hkInProfile in m_Setting.Profiles[m_Setting.SelectedProfileIndex].Hotkeys)
             {
-                if(hkInProfile.Type == Data.Hotkey.HotkeyType.Key)
+                if(hkInProfile.Type == Data.Hotkey.HotkeyType.Disabled)
                 {
                     if(hkInProfile.DisabledKey.DisabledKeyInfo.Contains((int)KeyInfo))
                     {
@@ -407,7 +397,7 @@ namespace Hotkey_Config
             
             if(!ExistInHotkey(KeyInfo))
             {
-                if (m_Hotkey.Type == Data.Hotkey.HotkeyType.Key)
+                if (m_Hotkey.Type == Data.Hotkey.HotkeyType.Disabled)
                 {
                     if (m_Hotkey.DisabledKey.DisabledKeyInfo.Contains((int)KeyInfo))
                     {

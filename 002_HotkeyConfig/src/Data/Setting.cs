@@ -154,7 +154,7 @@ namespace Hotkey_Config.Data
                         String[] hotkeyFlagValue = GetNodeInnerTextDecoded(hotkeySet.SelectSingleNode("hotkey_keycode")).Split(',');
                         // hotkey_keycode is "flag,value", the same order as launch_key.
                         h.HotkeyKeyCode = new KeyCode() { KeyFlag = Convert.ToInt32(hotkeyFlagValue[0]), KeyValue = Convert.ToUInt32(hotkeyFlagValue[1]) };
-                        h.HotkeyText = new Hotkey_Config.KeyboardCodeProcess.KeyboardInfo().GetKeyString(h.HotkeyKeyCode.KeyValue, h.HotkeyKeyCode.KeyFlag);
+                        h.HotkeyText = new KeyboardCodeProcess.KeyboardInfo().GetKeyString(h.HotkeyKeyCode.KeyValue, h.HotkeyKeyCode.KeyFlag);
                         String[] sMacroKey = GetNodeInnerTextDecoded(hotkeySet.SelectSingleNode("macro_key")).Split(',');
                         h.MacroKey = new Macro();
                         // macro_key must hold exactly 20 steps of 4 fields each (flag, value,

@@ -199,9 +199,9 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                 // iterate through each hotkey
                 foreach (Hotkey hk in this.m_Setting.Profiles[this.m_Setting.SelectedProfileIndex].Hotkeys)
                 {
-                    // Hotkeys of type None are painted from their disabled-key list rather than
+                    // Hotkeys of type Disabled are painted from their disabled-key list rather than
                     // from their own key code.
-                    if (hk.Type != Hotkey.HotkeyType.None)
+                    if (hk.Type != Hotkey.HotkeyType.Disabled)
                     {
                         // highlight keyboard layout 
                         if (m_MapKeyInfoToKbLayout.ContainsKey(hk.HotkeyKeyCode.GetFlagAndValue()))
@@ -337,11 +337,11 @@ namespace Hotkey_Config._1812_Keyboard_Layout
         }
         private bool ExistInDisabledKey(uint KeyInfo)
         {
-            // Only the first hotkey of type None is examined. The method returns at that hotkey
+            // Only the first hotkey of type Disabled is examined. The method returns at that hotkey
             // whether or not the code is found.
             foreach (Hotkey hk in m_Setting.Profiles[m_Setting.SelectedProfileIndex].Hotkeys)
             {
-                if (hk.Type == Hotkey.HotkeyType.None)
+                if (hk.Type == Hotkey.HotkeyType.Disabled)
                 {
                     if (hk.DisabledKey.DisabledKeyInfo.Contains((int)KeyInfo))
                     {
@@ -385,9 +385,9 @@ namespace Hotkey_Config._1812_Keyboard_Layout
             // case (2) : change type of hotkey between macro or disabled
             else
             {
-                // A hotkey of type None holds the disabled-key list. Clicking toggles the key in
+                // A hotkey of type Disabled holds the disabled-key list. Clicking toggles the key in
                 // that list instead of assigning it.
-                if (m_Hotkey.Type == Hotkey.HotkeyType.None)
+                if (m_Hotkey.Type == Hotkey.HotkeyType.Disabled)
                 {
                     // case (2.1) : disabled 
                     // add hotkeyinfo to disabledkeylist
