@@ -183,6 +183,7 @@ namespace Hotkey_Config
                 var kbLayoutKey = ((KeyButton)pair.Key); 
                 kbLayoutKey.MouseEnter += new System.Windows.Input.MouseEventHandler(kb_MouseEnter);
                 kbLayoutKey.MouseLeave += new System.Windows.Input.MouseEventHandler(kb_MouseLeave);
+                kbLayoutKey.MouseLeftButtonDown += Keyboard_MouseLeftButtonDown;
 
             }
         }

@@ -89,6 +89,7 @@ namespace Hotkey_Config
                 // hook up mouse enter for all keyboardlayout
                 kvp.Key.MouseEnter += new MouseEventHandler(kb_MouseEnter);
                 kvp.Key.MouseLeave += new MouseEventHandler(kb_MouseLeave);
+                kvp.Key.MouseLeftButtonDown += Keyboard_MouseLeftButtonDown;
             }
         }
 

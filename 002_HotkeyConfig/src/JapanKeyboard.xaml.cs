@@ -205,6 +205,7 @@ namespace Hotkey_Config
 
                     KeyButton.Key.MouseEnter += kb_MouseEnter;
                     KeyButton.Key.MouseLeave += kb_MouseLeave;
+                    KeyButton.Key.MouseLeftButtonDown += Keyboard_MouseLeftButtonDown;
 
                 }
                 catch (Exception exp)

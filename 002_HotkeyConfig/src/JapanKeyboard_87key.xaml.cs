@@ -160,6 +160,7 @@ namespace Hotkey_Config
                     KeyButton button = kvp.Key as KeyButton;
                     button.MouseEnter += kb_MouseEnter;
                     button.MouseLeave += kb_MouseLeave;
+                    button.MouseLeftButtonDown += Keyboard_MouseLeftButtonDown;
                 }
                 catch (Exception ex)
                 {

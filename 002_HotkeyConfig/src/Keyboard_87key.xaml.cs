@@ -1,4 +1,3 @@
-using Hotkey_Config.Properties;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -161,6 +160,7 @@ namespace Hotkey_Config
 
                 subkey.Key.MouseEnter += new MouseEventHandler(kb_MouseEnter);
                 subkey.Key.MouseLeave += new MouseEventHandler(kb_MouseLeave);
+                subkey.Key.MouseLeftButtonDown += Keyboard_MouseLeftButtonDown;
             }
         }
 

@@ -193,6 +193,7 @@ namespace Hotkey_Config
 
                 //Mouse Leave Event
                 data.Key.MouseLeave += kb_MouseLeave;
+                data.Key.MouseLeftButtonDown += Keyboard_MouseLeftButtonDown;
             }
         }
 

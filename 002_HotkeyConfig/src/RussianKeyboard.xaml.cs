@@ -81,6 +81,7 @@ namespace Hotkey_Config
 
                 aTempButton.MouseEnter += kb_MouseEnter;
                 aTempButton.MouseLeave += kb_MouseLeave;
+                aTempButton.MouseLeftButtonDown += Keyboard_MouseLeftButtonDown;
             }
 
             

@@ -53,6 +53,7 @@ namespace Hotkey_Config
                 KeyButton kb_control = pair.Key;
                 kb_control.MouseEnter += kb_MouseEnter;
                 kb_control.MouseLeave += kb_MouseLeave;
+                kb_control.MouseLeftButtonDown += Keyboard_MouseLeftButtonDown;
             }
 
         }

@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Hotkey_Config.Data;
+using Hotkey_Config.Locales;
 using Microsoft.Win32;
 
 namespace Hotkey_Config.ActionTypeUC

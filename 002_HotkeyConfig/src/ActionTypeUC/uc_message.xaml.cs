@@ -7,6 +7,7 @@ using KeyboardCodeProcess;
 using gma.System.Windows;
 using System.Windows.Forms;
 using Hotkey_Config.Data;
+using Hotkey_Config.Locales;
 
 namespace Hotkey_Config.ActionTypeUC
 {

@@ -170,7 +170,7 @@ namespace Hotkey_Config.UC_Hotkey
             myBinding1.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
 
             ((MainWindow)(Application.Current.MainWindow)).uc_macro.m_bIsCreatingDataBinding = true;
-            ((MainWindow)(Application.Current.MainWindow)).uc_macro.SetBinding(UC_Macro.DataContextProperty, myBinding1);
+            ((MainWindow)(Application.Current.MainWindow)).uc_macro.SetBinding(ActionTypeUC.Macro.DataContextProperty, myBinding1);
             ((MainWindow)(Application.Current.MainWindow)).uc_macro.m_bIsCreatingDataBinding = false;
 
             // UC_Message.
@@ -179,7 +179,7 @@ namespace Hotkey_Config.UC_Hotkey
             myBinding2.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
 
             ((MainWindow)(Application.Current.MainWindow)).uc_message.m_bIsCreatingDataBinding = true;
-            ((MainWindow)(Application.Current.MainWindow)).uc_message.SetBinding(UC_Message.DataContextProperty, myBinding2);
+            ((MainWindow)(Application.Current.MainWindow)).uc_message.SetBinding(ActionTypeUC.Message.DataContextProperty, myBinding2);
             ((MainWindow)(Application.Current.MainWindow)).uc_message.m_bIsCreatingDataBinding = false;
 
             // UC_LauncherPath.
@@ -188,7 +188,7 @@ namespace Hotkey_Config.UC_Hotkey
             myBinding3.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
 
             ((MainWindow)(Application.Current.MainWindow)).uc_launch.m_bIsCreatingDataBinding = true;
-            ((MainWindow)(Application.Current.MainWindow)).uc_launch.SetBinding(UC_Launch.DataContextProperty, myBinding3);
+            ((MainWindow)(Application.Current.MainWindow)).uc_launch.SetBinding(ActionTypeUC.Launch.DataContextProperty, myBinding3);
             ((MainWindow)(Application.Current.MainWindow)).uc_launch.m_bIsCreatingDataBinding = false;
         }
 

@@ -155,6 +155,7 @@ namespace Hotkey_Config._1812_Keyboard_Layout
 
 				kvp.Key.MouseEnter += this.kb_MouseEnter;
 				kvp.Key.MouseLeave += this.kb_MouseLeave;
+				kvp.Key.MouseLeftButtonDown += Keyboard_MouseLeftButtonDown;
 			}
 		}
 		#endregion

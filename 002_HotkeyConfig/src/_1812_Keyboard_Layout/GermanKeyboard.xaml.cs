@@ -173,6 +173,7 @@ namespace Hotkey_Config._1812_Keyboard_Layout
 
                 element.Key.MouseEnter += kb_MouseEnter;
                 element.Key.MouseLeave += kb_MouseLeave;
+                element.Key.MouseLeftButtonDown += Keyboard_MouseLeftButtonDown;
             }
             #endregion
 

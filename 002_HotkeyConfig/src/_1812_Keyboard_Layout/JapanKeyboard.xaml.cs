@@ -163,6 +163,7 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                     var kb = key.Key;
                     kb.MouseEnter +=  new MouseEventHandler(kb_MouseEnter);
                     kb.MouseLeave += new MouseEventHandler(kb_MouseLeave);
+                    kb.MouseLeftButtonDown += Keyboard_MouseLeftButtonDown;
                 }
                 catch (Exception exe)
                 {
@@ -180,7 +181,7 @@ namespace Hotkey_Config._1812_Keyboard_Layout
             if (kb.Tag == null)
             {
                 kb.RectBackground      = __COLOR_BRUSH_DEFAULT__;
-                kb.EnterStatic_1812   = "Normal";
+                kb.EnterStatic   = "Normal";
             }
             
         }
@@ -198,19 +199,19 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                 {
                     case Hotkey.HotkeyType.Macro:
                         kb.RectBackground    = __COLOR_BRUSH_MACRO__;
-                        kb.EnterStatic_1812 = "Macro";
+                        kb.EnterStatic = "Macro";
                         break;
                     case Hotkey.HotkeyType.Message:
                         kb.RectBackground    = __COLOR_BRUSH_MESSAGE__;
-                        kb.EnterStatic_1812 = "Message";
+                        kb.EnterStatic = "Message";
                         break;
                     case Hotkey.HotkeyType.Disabled:
                         kb.RectBackground = __COLOR_BRUSH_DISABLED__;
-                        kb.EnterStatic_1812 = "Disabled";
+                        kb.EnterStatic = "Disabled";
                         break;
                     case Hotkey.HotkeyType.Launcher:
                         kb.RectBackground = __COLOR_BRUSH_LAUNCHER__;
-                        kb.EnterStatic_1812 = "Launcher";
+                        kb.EnterStatic = "Launcher";
                         break;
                     default:
                         break;

@@ -141,6 +141,7 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                 // hover-coloured or assigned.
                 b.MouseEnter += kb_MouseEnter;
                 b.MouseLeave += kb_MouseLeave;
+                b.MouseLeftButtonDown += Keyboard_MouseLeftButtonDown;
             }
         }
 

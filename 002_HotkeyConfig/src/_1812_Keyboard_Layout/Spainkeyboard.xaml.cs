@@ -159,6 +159,7 @@ namespace Hotkey_Config._1812_Keyboard_Layout
 
                 kb2ki.Key.MouseEnter += new System.Windows.Input.MouseEventHandler(kb_MouseEnter);
                 kb2ki.Key.MouseLeave += new System.Windows.Input.MouseEventHandler(kb_MouseLeave);
+                kb2ki.Key.MouseLeftButtonDown += Keyboard_MouseLeftButtonDown;
             }
 
         }
