@@ -22,6 +22,7 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using KeyboardCodeProcess;
 using Hotkey_Config.Data;
+using Debug = Hotkey_Config.Debug;
 
 namespace HotkeyListener
 {
@@ -271,6 +272,9 @@ namespace HotkeyListener
             notifyIcon.Icon = HotkeyListener.Properties.Resources.shortcut_manager_ap_icon;
 
             notifyIcon.DoubleClick += new EventHandler(notifyIcon_DoubleClick);
+            notifyIcon.ContextMenuStrip = new ContextMenuStrip();
+            notifyIcon.ContextMenuStrip.Items.Add("Setting", null, miTrayIconItem_Setting_Click);
+            notifyIcon.ContextMenuStrip.Items.Add("Exit", null, miTrayIconItem_Exit_Click);
             notifyIcon.Visible = true;
 
             Debug.Log("Initialized tray icon", "");

@@ -61,4 +61,46 @@ namespace SendKeyInput
         [FieldOffset(8)]
         public KEYBOARD_INPUT_FOR_64_BIT KeyboardInputStruct;
     }
+
+    /// <summary>
+    /// Sends one keyboard event with user32's SendInput, in the input layout of the process's
+    /// pointer size.
+    /// </summary>
+    public static class SendInputExternalCalls
+    {
+        private const UInt32 INPUT_KEYBOARD = 1;
+
+        [DllImport("user32.dll", SetLastError = true)]
+        private static extern UInt32 SendInput(UInt32 nInputs, ref SEND_INPUT_FOR_64_BIT pInputs, Int32 cbSize);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        private static extern UInt32 SendInput(UInt32 nInputs, ref SEND_INPUT_FOR_32_BIT pInputs, Int32 cbSize);
+
+        public static void SendKbInput64(UInt16 VirtualKeyCode, UInt16 ScanCode, UInt32 Flags, UInt32 Time, UInt32 Padding1, UInt32 Padding2)
+        {
+            SEND_INPUT_FOR_64_BIT input = new SEND_INPUT_FOR_64_BIT();
+            input.InputType = INPUT_KEYBOARD;
+            input.KeyboardInputStruct.VirtualKeyCode = VirtualKeyCode;
+            input.KeyboardInputStruct.ScanCode = ScanCode;
+            input.KeyboardInputStruct.Flags = Flags;
+            input.KeyboardInputStruct.Time = Time;
+            input.KeyboardInputStruct.Padding1 = Padding1;
+            input.KeyboardInputStruct.Padding2 = Padding2;
+            SendInput(1, ref input, Marshal.SizeOf(input));
+        }
+
+        public static void SendKbInput32(UInt16 VirtualKeyCode, UInt16 ScanCode, UInt32 Flags, UInt32 Time, UInt32 ExtraInfo, UInt32 Padding1, UInt32 Padding2)
+        {
+            SEND_INPUT_FOR_32_BIT input = new SEND_INPUT_FOR_32_BIT();
+            input.InputType = INPUT_KEYBOARD;
+            input.KeyboardInputStruct.VirtualKeyCode = VirtualKeyCode;
+            input.KeyboardInputStruct.ScanCode = ScanCode;
+            input.KeyboardInputStruct.Flags = Flags;
+            input.KeyboardInputStruct.Time = Time;
+            input.KeyboardInputStruct.ExtraInfo = ExtraInfo;
+            input.KeyboardInputStruct.Padding1 = Padding1;
+            input.KeyboardInputStruct.Padding2 = Padding2;
+            SendInput(1, ref input, Marshal.SizeOf(input));
+        }
+    }
 }

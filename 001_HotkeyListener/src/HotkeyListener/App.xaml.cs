@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace HotkeyListener
+{
+    public partial class App : Application
+    {
+    }
+}
