@@ -382,13 +382,12 @@ namespace Hotkey_Config
 
         private bool ExistInDisabledKey(uint KeyInfo)
         {
-            // Only the first Disabled hotkey in the profile is checked; its answer is returned
-            // whether or not the key is found.
+            // Every Disabled hotkey in the profile is checked.
             foreach(Hotkey hotkeyItem in m_Setting.Profiles[m_Setting.SelectedProfileIndex].Hotkeys)
             {
                 if (hotkeyItem.Type == Hotkey.HotkeyType.Disabled)
                 {
-                    return hotkeyItem.DisabledKey.DisabledKeyInfo.Contains((int)KeyInfo)?true:false;
+                    if (hotkeyItem.DisabledKey.DisabledKeyInfo.Contains((int)KeyInfo)) return true;
                 }
             }
             
@@ -438,8 +437,8 @@ namespace Hotkey_Config
                     {
                         //e.g.: Close_bracket Did not existed in two places: existInHotkey or DisabledKeyInfo, we set this key for current hotkey
                         UI_ChangeToNewHotkey(currentKey, m_Hotkey.Type);
-                        ((Hotkey)DataContext).HotkeyKeyCode.KeyFlag = (int)currentKey >> 8;
-                        ((Hotkey)DataContext).HotkeyKeyCode.KeyValue = currentKey & 0X00FF;
+                        m_Hotkey.HotkeyKeyCode.KeyFlag = (int)currentKey >> 8;
+                        m_Hotkey.HotkeyKeyCode.KeyValue = currentKey & 0X00FF;
                     }
                 }
                 
@@ -451,8 +450,8 @@ namespace Hotkey_Config
                 m_MapKeyInfoToKbLayout[currentKey].uxTextTextBlock.Foreground = __COLOR_BRUSH_WHITE__;
                 m_MapKeyInfoToKbLayout[currentKey].ChangeButtonStyle = KeyButton.ButtonStyle.normal;
                 m_MapKeyInfoToKbLayout[currentKey].Tag = null;
-                ((Hotkey)DataContext).HotkeyKeyCode.KeyFlag = 0;
-                ((Hotkey)DataContext).HotkeyKeyCode.KeyValue = 0;
+                m_Hotkey.HotkeyKeyCode.KeyFlag = 0;
+                m_Hotkey.HotkeyKeyCode.KeyValue = 0;
             }
             // Saves after every click, including clicks that changed nothing.
             m_Setting.Save();
@@ -486,7 +485,7 @@ namespace Hotkey_Config
             {
                 m_Hotkey.DisabledKey.DisabledKeyInfo.ForEach((keyinfo) =>
                 {
-                    if (m_Hotkey.DisabledKey.DisabledKeyInfo.Contains(keyinfo))
+                    if (m_MapKeyInfoToKbLayout.ContainsKey((uint)keyinfo))
                     {
                         //e.g.: Close_bracket existed in _DisabledKeyInfo, we cancel it
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].RectBackground = __COLOR_BRUSH_DEFAULT__;

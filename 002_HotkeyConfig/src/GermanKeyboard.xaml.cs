@@ -301,15 +301,13 @@ namespace Hotkey_Config
         {
             foreach (Hotkey hotkeyElement in m_Setting.Profiles[m_Setting.SelectedProfileIndex].Hotkeys)
             {
-                // Only the first Disabled-type hotkey in the profile is examined, because the loop
-                // returns on it whether or not the key is listed.
+                // Every Disabled-type hotkey in the profile is examined.
                 if (hotkeyElement.Type == Hotkey.HotkeyType.Disabled)  //this to make loop stop when reach other button like timeout circle 
                 {
                     if (hotkeyElement.DisabledKey.DisabledKeyInfo.Contains((int)KeyInfo) == true)
                     {
                         return true;
                     }
-                    return false;
                 }
             }
 
@@ -358,8 +356,8 @@ namespace Hotkey_Config
                     UI_ChangeToNewHotkey(key, m_Hotkey.Type);
 
                     // needed to change the selected hotkey info so that user can reset to hotkey button in kblayout after clicked it
-                    ((Hotkey)this.DataContext).HotkeyKeyCode.KeyFlag = (int)key >> 8;
-                    ((Hotkey)this.DataContext).HotkeyKeyCode.KeyValue = key & 0xFF;
+                    m_Hotkey.HotkeyKeyCode.KeyFlag = (int)key >> 8;
+                    m_Hotkey.HotkeyKeyCode.KeyValue = key & 0xFF;
                 }
             }
             else if (m_Setting.Profiles[m_Setting.SelectedProfileIndex].Exist(key) == m_Setting.SelectedHotkeyIndex)        // if the clicked element is bitwised same to the current selected in listbox
@@ -370,8 +368,8 @@ namespace Hotkey_Config
                 m_MapKeyInfoToKbLayout[key].Tag = null;
 
                 // needed to change the selected hotkey info so that user can reset to hotkey button in kblayout after clicked it
-                ((Hotkey)this.DataContext).HotkeyKeyCode.KeyFlag = 0;
-                ((Hotkey)this.DataContext).HotkeyKeyCode.KeyValue = 0;
+                m_Hotkey.HotkeyKeyCode.KeyFlag = 0;
+                m_Hotkey.HotkeyKeyCode.KeyValue = 0;
             }
 
             // Runs on every click, including clicks that changed nothing.
@@ -402,12 +400,12 @@ namespace Hotkey_Config
         {
             Console.WriteLine(m_Hotkey.DisabledKey.DisabledKeyInfo.Count);
             // The text "CLEAR" is the signal to drop all disabled keys of the current hotkey.
-            // Every code in the list must have a button here, or the map indexer throws.
+            // Codes with no button here are skipped.
             if (((TextBox)sender).Text.Equals("CLEAR"))
             {
                 m_Hotkey.DisabledKey.DisabledKeyInfo.ForEach((keyinfo) =>   // anonymous method, for every key info in list, do the following
                 {
-                    if (m_Hotkey.DisabledKey.DisabledKeyInfo.Contains(keyinfo))
+                    if (m_MapKeyInfoToKbLayout.ContainsKey((uint)keyinfo))
                     {
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].RectBackground = __COLOR_BRUSH_DEFAULT__;
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].uxTextTextBlock.Foreground = __COLOR_BRUSH_WHITE__;

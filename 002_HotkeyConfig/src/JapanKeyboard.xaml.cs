@@ -416,16 +416,13 @@ namespace Hotkey_Config
 
         private Boolean ExistInDisabledKey(UInt32 KeyInfo)
         {
-            // Only the first hotkey of type Disabled is consulted, because the loop returns as
-            // soon as it reaches it.
+            // Every hotkey of type Disabled is consulted.
             foreach (Hotkey Hotkey in m_Setting.Profiles[m_Setting.SelectedProfileIndex].Hotkeys )
             {
                 if (Hotkey.Type == Hotkey.HotkeyType.Disabled)
                 {
                     if (Hotkey.DisabledKey.DisabledKeyInfo.Contains((int)KeyInfo))
                         return true;
-                    else
-                        return false;
                 }
             }
             return false;
@@ -486,8 +483,8 @@ namespace Hotkey_Config
                     {
                         UI_ChangeToNewHotkey(group_key, m_Hotkey.Type);
 
-                        ((Hotkey)this.DataContext).HotkeyKeyCode.KeyFlag = (Int32)(((UInt32)group_key >> 8));
-                        ((Hotkey)this.DataContext).HotkeyKeyCode.KeyValue = ((UInt32)group_key & 0xff);
+                        m_Hotkey.HotkeyKeyCode.KeyFlag = (Int32)(((UInt32)group_key >> 8));
+                        m_Hotkey.HotkeyKeyCode.KeyValue = ((UInt32)group_key & 0xff);
                     }
                 }
             }
@@ -498,8 +495,8 @@ namespace Hotkey_Config
                 m_MapKeyInfoToKbLayout[group_key].ChangeButtonStyle = KeyButton.ButtonStyle.normal;
                 m_MapKeyInfoToKbLayout[group_key].Tag = null;
 
-                ((Hotkey)this.DataContext).HotkeyKeyCode.KeyFlag = 0;
-                ((Hotkey)this.DataContext).HotkeyKeyCode.KeyValue = 0;
+                m_Hotkey.HotkeyKeyCode.KeyFlag = 0;
+                m_Hotkey.HotkeyKeyCode.KeyValue = 0;
             }
 
             // Runs after every click, including clicks that changed nothing.
@@ -537,7 +534,7 @@ namespace Hotkey_Config
                 // ForEach throws InvalidOperationException.
                 m_Hotkey.DisabledKey.DisabledKeyInfo.ForEach( (keyinfo) =>
                 {
-                    if( m_Hotkey.DisabledKey.DisabledKeyInfo.Contains(keyinfo) )
+                    if( m_MapKeyInfoToKbLayout.ContainsKey((UInt32)keyinfo) )
                     {
                         m_MapKeyInfoToKbLayout[(UInt32)keyinfo].RectBackground = __COLOR_BRUSH_DEFAULT__;
                         m_MapKeyInfoToKbLayout[(UInt32)keyinfo].uxTextTextBlock.Foreground = __COLOR_BRUSH_WHITE__;

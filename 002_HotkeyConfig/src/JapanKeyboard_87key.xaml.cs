@@ -371,16 +371,13 @@ namespace Hotkey_Config
         private bool ExistInDisabledKey(uint KeyInfo)
         {
 
-            // Only the first Disabled-type hotkey in the profile is examined; the loop returns as
-            // soon as it finds one.
+            // Every Disabled-type hotkey in the profile is examined.
             foreach (Hotkey hotkey in m_Setting.Profiles[m_Setting.SelectedProfileIndex].Hotkeys)
             {
                 if (hotkey.Type == Hotkey.HotkeyType.Disabled)
                 {
                     if (hotkey.DisabledKey.DisabledKeyInfo.Contains((int)KeyInfo))
                         return true;
-                    else
-                        return false;
                 }
             }
             return false;
@@ -404,8 +401,8 @@ namespace Hotkey_Config
                     m_MapKeyInfoToKbLayout[clicked_keyInfo].uxTextTextBlock.Foreground = __COLOR_BRUSH_WHITE__;
                     m_MapKeyInfoToKbLayout[clicked_keyInfo].ChangeButtonStyle = KeyButton.ButtonStyle.normal;
                     m_MapKeyInfoToKbLayout[clicked_keyInfo].Tag = null;
-                    ((Hotkey)DataContext).HotkeyKeyCode.KeyFlag = 0;
-                    ((Hotkey)DataContext).HotkeyKeyCode.KeyValue = 0;
+                    m_Hotkey.HotkeyKeyCode.KeyFlag = 0;
+                    m_Hotkey.HotkeyKeyCode.KeyValue = 0;
                 }
             }
             else
@@ -445,8 +442,8 @@ namespace Hotkey_Config
                         // Splits key info into flag and value. For example, 294 gives a flag of
                         // 294 >> 8 = 1 and a value of 294 & 0xFF = 38.
                         UI_ChangeToNewHotkey(clicked_keyInfo, m_Hotkey.Type);
-                        ((Hotkey)DataContext).HotkeyKeyCode.KeyFlag = (int)clicked_keyInfo >> 8;
-                        ((Hotkey)DataContext).HotkeyKeyCode.KeyValue = clicked_keyInfo & 0xFF;
+                        m_Hotkey.HotkeyKeyCode.KeyFlag = (int)clicked_keyInfo >> 8;
+                        m_Hotkey.HotkeyKeyCode.KeyValue = clicked_keyInfo & 0xFF;
                     }
                 }
             }
@@ -482,7 +479,7 @@ namespace Hotkey_Config
                 m_Hotkey.DisabledKey.DisabledKeyInfo.ForEach(
                     keyinfo =>
                     {
-                        if (m_Hotkey.DisabledKey.DisabledKeyInfo.Contains((int)keyinfo))
+                        if (m_MapKeyInfoToKbLayout.ContainsKey((UInt32)keyinfo))
                         {
                             m_MapKeyInfoToKbLayout[(UInt32)keyinfo].RectBackground = __COLOR_BRUSH_DEFAULT__;
                             m_MapKeyInfoToKbLayout[(UInt32)keyinfo].uxTextTextBlock.Foreground = __COLOR_BRUSH_WHITE__;

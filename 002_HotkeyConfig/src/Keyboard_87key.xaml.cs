@@ -356,8 +356,7 @@ namespace Hotkey_Config
 
         private bool ExistInDisabledKey(uint KeyInfo)
         {
-            // The loop returns at the first hotkey of type Disabled, so only that hotkey's disabled
-            // keys are checked.
+            // The disabled keys of every hotkey of type Disabled are checked.
             foreach (Data.Hotkey hkInProfile in m_Setting.Profiles[m_Setting.SelectedProfileIndex].Hotkeys)
             {
                 if(hkInProfile.Type == Data.Hotkey.HotkeyType.Disabled)
@@ -366,10 +365,6 @@ namespace Hotkey_Config
                     {
                         return true;
                        
-                    }
-                    else
-                    {
-                        return false;
                     }
                 }
             }
@@ -431,8 +426,8 @@ namespace Hotkey_Config
                         // Insert's 301 splits into flag 1 and value 45, and A's 65 into flag 0 and
                         // value 65.
                         UI_ChangeToNewHotkey(KeyInfo, m_Hotkey.Type);
-                        ((Data.Hotkey)(this.DataContext)).HotkeyKeyCode.KeyFlag = (int)KeyInfo >> 8;
-                        ((Data.Hotkey)(this.DataContext)).HotkeyKeyCode.KeyValue = KeyInfo & (uint)0xff;
+                        m_Hotkey.HotkeyKeyCode.KeyFlag = (int)KeyInfo >> 8;
+                        m_Hotkey.HotkeyKeyCode.KeyValue = KeyInfo & (uint)0xff;
                     }
                    
                 }
@@ -447,8 +442,8 @@ namespace Hotkey_Config
                     m_MapKeyInfoToKbLayout[KeyInfo].uxTextTextBlock.Foreground = __COLOR_BRUSH_WHITE__;
                     m_MapKeyInfoToKbLayout[KeyInfo].ChangeButtonStyle = KeyButton.ButtonStyle.normal;
                     m_MapKeyInfoToKbLayout[KeyInfo].Tag = null;
-                    ((Data.Hotkey)(this.DataContext)).HotkeyKeyCode.KeyFlag = 0;
-                    ((Data.Hotkey)(this.DataContext)).HotkeyKeyCode.KeyValue = 0;
+                    m_Hotkey.HotkeyKeyCode.KeyFlag = 0;
+                    m_Hotkey.HotkeyKeyCode.KeyValue = 0;
                 }
             }
             // Saved on every click, even when nothing changed.
@@ -476,13 +471,13 @@ namespace Hotkey_Config
         private void tbox_disablekeyinfo_TextChanged(object sender, TextChangedEventArgs e)
         {
             Console.WriteLine(m_Hotkey.DisabledKey.DisabledKeyInfo.Count);
-            // Only the exact text "CLEAR" resets the disabled keys. Every disabled key info must
-            // be in the map, or the indexer below throws.
+            // Only the exact text "CLEAR" resets the disabled keys. Key infos not in the map are
+            // skipped.
             if(((TextBox)sender).Text.Equals("CLEAR"))
             {
                 m_Hotkey.DisabledKey.DisabledKeyInfo.ForEach(keyinfo =>
                 {
-                    if (m_Hotkey.DisabledKey.DisabledKeyInfo.Contains(keyinfo) )
+                    if (m_MapKeyInfoToKbLayout.ContainsKey((uint)keyinfo) )
                     {
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].RectBackground = __COLOR_BRUSH_DEFAULT__;
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].uxTextTextBlock.Foreground = __COLOR_BRUSH_WHITE__;

@@ -423,15 +423,12 @@ namespace Hotkey_Config
 
         private bool ExistInDisabledKey(uint KeyInfo)
         {
-            // Only the first hotkey of type Disabled is examined, because the loop returns on it
-            // either way.
+            // Every hotkey of type Disabled is examined.
             foreach (Hotkey hotkey in m_Setting.Profiles[m_Setting.SelectedProfileIndex].Hotkeys)
             {
                 if (hotkey.Type == Hotkey.HotkeyType.Disabled)
                 {
                     if (hotkey.DisabledKey.DisabledKeyInfo.Contains((int)KeyInfo)) return true;
-                    else
-                        return false;
                 }
             }
             return false;
@@ -485,8 +482,8 @@ namespace Hotkey_Config
                 {
                     //unless type is DISABLED
                     UI_ChangeToNewHotkey(tmpKeyInfo, m_Hotkey.Type);
-                    ((Hotkey)this.DataContext).HotkeyKeyCode.KeyFlag = (int)tmpKeyInfo >> 8;
-                    ((Hotkey)this.DataContext).HotkeyKeyCode.KeyValue = tmpKeyInfo & 0x000000FF;
+                    m_Hotkey.HotkeyKeyCode.KeyFlag = (int)tmpKeyInfo >> 8;
+                    m_Hotkey.HotkeyKeyCode.KeyValue = tmpKeyInfo & 0x000000FF;
                 }
             }
             else
@@ -504,8 +501,8 @@ namespace Hotkey_Config
                     m_MapKeyInfoToKbLayout[tmpKeyInfo].Tag = null;
 
                     //no setting
-                    ((Hotkey)this.DataContext).HotkeyKeyCode.KeyFlag = 0;
-                    ((Hotkey)this.DataContext).HotkeyKeyCode.KeyValue = 0;
+                    m_Hotkey.HotkeyKeyCode.KeyFlag = 0;
+                    m_Hotkey.HotkeyKeyCode.KeyValue = 0;
                 }
             }
 
@@ -537,9 +534,8 @@ namespace Hotkey_Config
             {
                 m_Hotkey.DisabledKey.DisabledKeyInfo.ForEach(keyinfo =>
                 {
-                    if (m_Hotkey.DisabledKey.DisabledKeyInfo.Contains(keyinfo))
+                    if (m_MapKeyInfoToKbLayout.ContainsKey((uint)keyinfo))
                     {
-                        // Every disabled key info must be in the map, or the indexer throws.
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].RectBackground = __COLOR_BRUSH_DEFAULT__;
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].uxTextTextBlock.Foreground = __COLOR_BRUSH_WHITE__;
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].ChangeButtonStyle = KeyButton.ButtonStyle.normal;

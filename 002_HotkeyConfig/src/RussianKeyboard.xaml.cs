@@ -280,16 +280,14 @@ namespace Hotkey_Config
 
         private bool ExistInDisabledKey(uint KeyInfo)
         {
-            // Only the first hotkey of type Disabled is consulted, because the loop returns on it
-            // either way. Unlike ExistInHotkey, this needs at least one profile.
+            // Every hotkey of type Disabled is consulted. Unlike ExistInHotkey, this needs at
+            // least one profile.
             foreach (Hotkey item in m_Setting.Profiles[m_Setting.SelectedProfileIndex].Hotkeys)
             {
                 if (item.Type == Hotkey.HotkeyType.Disabled)
                 {
                     if (item.DisabledKey.DisabledKeyInfo.Contains((int)KeyInfo))
                         return true;
-                    else
-                        return false;
                 }
             }
 
@@ -332,8 +330,8 @@ namespace Hotkey_Config
                         // 0xff gives value 0x26. A key already disabled in the profile is never
                         // taken as a hotkey.
                         UI_ChangeToNewHotkey(KeyInfo, m_Hotkey.Type);
-                        (this.DataContext as Hotkey).HotkeyKeyCode.KeyFlag = (int)KeyInfo >> 8;
-                        (this.DataContext as Hotkey).HotkeyKeyCode.KeyValue = KeyInfo & 0xff;
+                        m_Hotkey.HotkeyKeyCode.KeyFlag = (int)KeyInfo >> 8;
+                        m_Hotkey.HotkeyKeyCode.KeyValue = KeyInfo & 0xff;
                     }
                 }
             }
@@ -348,8 +346,8 @@ namespace Hotkey_Config
                     m_MapKeyInfoToKbLayout[KeyInfo].uxTextTextBlock.Foreground = __COLOR_BRUSH_WHITE__;
                     m_MapKeyInfoToKbLayout[KeyInfo].ChangeButtonStyle = KeyButton.ButtonStyle.normal;
                     m_MapKeyInfoToKbLayout[KeyInfo].Tag = null;
-                    (this.DataContext as Hotkey).HotkeyKeyCode.KeyFlag = 0;
-                    (this.DataContext as Hotkey).HotkeyKeyCode.KeyValue = 0;
+                    m_Hotkey.HotkeyKeyCode.KeyFlag = 0;
+                    m_Hotkey.HotkeyKeyCode.KeyValue = 0;
                 }
             }
             // Settings are saved after every click, including clicks that changed nothing.
@@ -382,7 +380,7 @@ namespace Hotkey_Config
             {
                 m_Hotkey.DisabledKey.DisabledKeyInfo.ForEach((int keyinfo) =>
                 {
-                    if (m_Hotkey.DisabledKey.DisabledKeyInfo.Contains(keyinfo))
+                    if (m_MapKeyInfoToKbLayout.ContainsKey((uint)keyinfo))
                     {
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].RectBackground = __COLOR_BRUSH_DEFAULT__;
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].uxTextTextBlock.Foreground = __COLOR_BRUSH_WHITE__;

@@ -237,13 +237,12 @@ namespace Hotkey_Config
 
         private bool ExistInDisabledKey(uint KeyInfo)
         {
-            // Only the first hotkey of type Disabled is checked. Its answer is returned at once,
-            // even if later Disabled hotkeys exist.
+            // Every hotkey of type Disabled is checked.
             foreach (Hotkey h in m_Setting.Profiles[m_Setting.SelectedProfileIndex].Hotkeys)
             {
                 if (h.Type == Hotkey.HotkeyType.Disabled)
                 {
-                    return (h.DisabledKey.DisabledKeyInfo.Contains((int)KeyInfo)) ? true : false;
+                    if (h.DisabledKey.DisabledKeyInfo.Contains((int)KeyInfo)) return true;
                 }
             }
             return false;
@@ -292,8 +291,8 @@ namespace Hotkey_Config
                     if (!ExistInDisabledKey(KeyInfo))
                     {
                         UI_ChangeToNewHotkey(KeyInfo, m_Hotkey.Type);
-                        ((Hotkey)this.DataContext).HotkeyKeyCode.KeyFlag = (int)KeyInfo >> 8 ;
-                        ((Hotkey)this.DataContext).HotkeyKeyCode.KeyValue = KeyInfo & 0xFF;
+                        m_Hotkey.HotkeyKeyCode.KeyFlag = (int)KeyInfo >> 8 ;
+                        m_Hotkey.HotkeyKeyCode.KeyValue = KeyInfo & 0xFF;
                     }
                 }
             }
@@ -307,8 +306,8 @@ namespace Hotkey_Config
                     m_MapKeyInfoToKbLayout[KeyInfo].uxTextTextBlock.Foreground = __COLOR_BRUSH_WHITE__;
                     m_MapKeyInfoToKbLayout[KeyInfo].ChangeButtonStyle = KeyButton.ButtonStyle.normal;
                     m_MapKeyInfoToKbLayout[KeyInfo].Tag = null;
-                    ((Hotkey)this.DataContext).HotkeyKeyCode.KeyFlag = 0;
-                    ((Hotkey)this.DataContext).HotkeyKeyCode.KeyValue = 0;
+                    m_Hotkey.HotkeyKeyCode.KeyFlag = 0;
+                    m_Hotkey.HotkeyKeyCode.KeyValue = 0;
                 }
             }
             // Settings are saved after every click, even when nothing changed.
@@ -339,7 +338,7 @@ namespace Hotkey_Config
                 // Buttons are restored first and the list is emptied only afterwards, because
                 // changing a List during its own ForEach throws InvalidOperationException.
                 m_Hotkey.DisabledKey.DisabledKeyInfo.ForEach(keyinfo=>{
-                    if(m_Hotkey.DisabledKey.DisabledKeyInfo.Contains(keyinfo))
+                    if(m_MapKeyInfoToKbLayout.ContainsKey((uint)keyinfo))
                     {
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].RectBackground = __COLOR_BRUSH_DEFAULT__;
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].uxTextTextBlock.Foreground = __COLOR_BRUSH_WHITE__;

@@ -150,16 +150,13 @@ namespace Hotkey_Config
         private bool ExistInDisabledKey(uint KeyInfo)
         {
 
-            // The first hotkey of type Disabled decides the result. Later ones are never
-            // consulted.
+            // Every hotkey of type Disabled is consulted.
             foreach (var element in m_Setting.Profiles[m_Setting.SelectedProfileIndex].Hotkeys)
             {
                 if (element.Type == Hotkey.HotkeyType.Disabled)
                 {
                     if (element.DisabledKey.DisabledKeyInfo.Contains((int)KeyInfo))
                         return true;
-                    else
-                        return false;
                 } 
             }
 
@@ -375,8 +372,8 @@ namespace Hotkey_Config
                         // Split the code the same way as the table: 294 (0x126) gives KeyFlag 1
                         // and KeyValue 38 (0x26).
                         UI_ChangeToNewHotkey(KeyInfo, m_Hotkey.Type);
-                        ((Hotkey)this.DataContext).HotkeyKeyCode.KeyFlag = (int)(KeyInfo >> 8);
-                        ((Hotkey)this.DataContext).HotkeyKeyCode.KeyValue = KeyInfo & 0xff;
+                        m_Hotkey.HotkeyKeyCode.KeyFlag = (int)(KeyInfo >> 8);
+                        m_Hotkey.HotkeyKeyCode.KeyValue = KeyInfo & 0xff;
                     }
                 }
             }
@@ -389,8 +386,8 @@ namespace Hotkey_Config
                 m_MapKeyInfoToKbLayout[KeyInfo].ChangeButtonStyle = KeyButton.ButtonStyle.normal;
                 m_MapKeyInfoToKbLayout[KeyInfo].Tag = null;
                 
-                ((Hotkey)this.DataContext).HotkeyKeyCode.KeyFlag = 0;
-                ((Hotkey)this.DataContext).HotkeyKeyCode.KeyValue = 0;
+                m_Hotkey.HotkeyKeyCode.KeyFlag = 0;
+                m_Hotkey.HotkeyKeyCode.KeyValue = 0;
             }
             
 
@@ -424,7 +421,7 @@ namespace Hotkey_Config
             {
                 m_Hotkey.DisabledKey.DisabledKeyInfo.ForEach((int keyinfo) =>
                 {
-                    if(m_Hotkey.DisabledKey.DisabledKeyInfo.Contains(keyinfo))
+                    if(m_MapKeyInfoToKbLayout.ContainsKey((uint)keyinfo))
                     {
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].RectBackground = __COLOR_BRUSH_DEFAULT__;
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].uxTextTextBlock.Foreground = __COLOR_BRUSH_WHITE__;

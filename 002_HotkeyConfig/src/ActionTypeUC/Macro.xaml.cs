@@ -71,7 +71,7 @@ namespace Hotkey_Config.ActionTypeUC
 
         public bool m_bIsCreatingDataBinding = false;
 
-        private Regex reg = new Regex(@"^[0-9]*$");
+        private Regex reg = new Regex(@"^[0-9]{0,9}$");
         #endregion VARIABLE DECLARATIONS
 
         #region UserControl Load & UnLoad Event
@@ -533,6 +533,9 @@ namespace Hotkey_Config.ActionTypeUC
         {
             for (int i = 0; i < 10; i++)
             {
+                // Removed first, because every load calls this again.
+                ((System.Windows.Controls.TextBox)tbox_startTime.Children[i]).TextChanged -= tbox_st_TextChanged;
+                ((System.Windows.Controls.TextBox)tbox_endTime.Children[i]).TextChanged -= tbox_et_TextChanged;
                 ((System.Windows.Controls.TextBox)tbox_startTime.Children[i]).TextChanged += tbox_st_TextChanged;
                 ((System.Windows.Controls.TextBox)tbox_endTime.Children[i]).TextChanged += tbox_et_TextChanged;
             }
@@ -712,7 +715,7 @@ namespace Hotkey_Config.ActionTypeUC
             if (!m_bIsRecording && !m_bIsLoading && m_iKeyInput.Count > 0)
             {
                 // The pattern also matches an empty string, which is handled next. Text with a
-                // non-digit loses its last character.
+                // non-digit, or with more than nine digits, loses its last character.
                 if (reg.IsMatch(((TextBox)sender).Text)) // check is number
                 {
                     if (((TextBox)sender).Text == "" || ((TextBox)sender).Text == " ")

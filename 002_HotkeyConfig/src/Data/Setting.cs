@@ -391,10 +391,14 @@ namespace Hotkey_Config.Data
                 if (File.Exists(fullPathAndName))
                 {
                     // With overwrite, the old file is deleted before saving.
+                    // Without overwrite, the existing file is kept and nothing is saved.
                     if (overwrite)
                         File.Delete(fullPathAndName);
                     else
+                    {
                         MessageBox.Show("The profile name already exist!");
+                        return;
+                    }
                 }
                 m_XmlDoc.Save(fullPathAndName);
             }

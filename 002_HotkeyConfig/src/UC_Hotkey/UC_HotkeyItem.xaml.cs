@@ -240,6 +240,8 @@ namespace Hotkey_Config.UC_Hotkey
                 {
                     UI_ShowKeyboardLayout();
                     UI_Uncheck_All_RadioBtns();
+                    // This is the grid's own click, so no later click is skipped.
+                    m_bAlreadyChangePanelInSubUC = false;
                 }
                 else
                 {
@@ -321,6 +323,8 @@ namespace Hotkey_Config.UC_Hotkey
             // Focus from the keyboard switches the panel the same way a click does. The args are
             // unused.
             tbox_hotkeySetName_MouseLeftButtonDown(sender, null);
+            // No grid click follows a focus change, so the skip flag is cleared again.
+            m_bAlreadyChangePanelInSubUC = false;
         }
 
         /// <summary>

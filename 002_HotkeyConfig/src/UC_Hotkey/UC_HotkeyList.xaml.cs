@@ -244,7 +244,11 @@ namespace Hotkey_Config.UC_Hotkey
 
         private void uc_Hotkey_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            ((UC_HotkeyItem)sender).Focus();
+            // An item that already holds focus raises no GotFocus, so it is selected directly.
+            if (((UC_HotkeyItem)sender).IsFocused)
+                uc_Hotkey_GotFocus(sender, e);
+            else
+                ((UC_HotkeyItem)sender).Focus();
         }
 
         private void uc_Hotkey_MouseRightButtonDown(object sender, MouseButtonEventArgs e)

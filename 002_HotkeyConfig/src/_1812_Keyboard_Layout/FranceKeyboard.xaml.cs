@@ -357,7 +357,7 @@ namespace Hotkey_Config._1812_Keyboard_Layout
 				// Only search in "Disabled" type
 				if (hotkey.Type == Hotkey.HotkeyType.Disabled)
 				{
-					return hotkey.DisabledKey.DisabledKeyInfo.Contains((Int32)KeyInfo) ? true : false;
+					if (hotkey.DisabledKey.DisabledKeyInfo.Contains((Int32)KeyInfo)) return true;
 				}
 			}
 
@@ -380,8 +380,8 @@ namespace Hotkey_Config._1812_Keyboard_Layout
 					m_MapKeyInfoToKbLayout[newHotkeyInfo].ChangeButtonStyle = KeyButton.ButtonStyle.normal;
 					m_MapKeyInfoToKbLayout[newHotkeyInfo].Tag = null;
 
-					((Hotkey)(this.DataContext)).HotkeyKeyCode.KeyFlag = 0;
-					((Hotkey)(this.DataContext)).HotkeyKeyCode.KeyValue = 0;
+					m_Hotkey.HotkeyKeyCode.KeyFlag = 0;
+					m_Hotkey.HotkeyKeyCode.KeyValue = 0;
 				}
 			}
 			else
@@ -414,8 +414,8 @@ namespace Hotkey_Config._1812_Keyboard_Layout
 					{
 						UI_ChangeToNewHotkey(newHotkeyInfo, m_Hotkey.Type);
 
-						((Hotkey)(this.DataContext)).HotkeyKeyCode.KeyFlag = ((Int32)newHotkeyInfo) >> 8;
-						((Hotkey)(this.DataContext)).HotkeyKeyCode.KeyValue = newHotkeyInfo & 0xFF;
+						m_Hotkey.HotkeyKeyCode.KeyFlag = ((Int32)newHotkeyInfo) >> 8;
+						m_Hotkey.HotkeyKeyCode.KeyValue = newHotkeyInfo & 0xFF;
 					}
 				}
 			}
@@ -444,15 +444,14 @@ namespace Hotkey_Config._1812_Keyboard_Layout
 		{
 			Console.WriteLine(m_Hotkey.DisabledKey.DisabledKeyInfo.Count);
 
-			// The text "CLEAR" wipes the disabled keys. Each one must be on this layout, or the
-			// indexer throws.
+			// The text "CLEAR" wipes the disabled keys. Those not on this layout are skipped.
 			if (((TextBox)sender).Text.Equals("CLEAR"))
 			{
 				m_Hotkey.DisabledKey.DisabledKeyInfo.ForEach
 				(
 					keyinfo =>
 					{
-						if (m_Hotkey.DisabledKey.DisabledKeyInfo.Contains(keyinfo))
+						if (m_MapKeyInfoToKbLayout.ContainsKey((UInt32)keyinfo))
 						{
 							m_MapKeyInfoToKbLayout[(UInt32)keyinfo].RectBackground = __COLOR_BRUSH_DEFAULT__;
 							m_MapKeyInfoToKbLayout[(UInt32)keyinfo].uxTextTextBlock.Foreground = __COLOR_BRUSH_WHITE__;

@@ -395,10 +395,6 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                     {
                         return true;
                     }
-                    else
-                    {
-                        return false;
-                    }
                 }
             }
             // return false by default
@@ -448,8 +444,8 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                     // A 65 gives flag 0 and value 65. The reverse map depends on this packing to
                     // find the button again.
                     UI_ChangeToNewHotkey(newKeyInfo, m_Hotkey.Type);
-                    ((Hotkey)(this.DataContext)).HotkeyKeyCode.KeyFlag = (int)newKeyInfo >> 8;
-                    ((Hotkey)(this.DataContext)).HotkeyKeyCode.KeyValue = newKeyInfo & 0xFF;
+                    m_Hotkey.HotkeyKeyCode.KeyFlag = (int)newKeyInfo >> 8;
+                    m_Hotkey.HotkeyKeyCode.KeyValue = newKeyInfo & 0xFF;
                 }
             }
             else /* Hotkey exist, so that key cannot be selected !!! */
@@ -463,8 +459,8 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                     m_MapKeyInfoToKbLayout[newKeyInfo].uxTextTextBlock.Foreground = __COLOR_BRUSH_WHITE__;
                     m_MapKeyInfoToKbLayout[newKeyInfo].ChangeButtonStyle = KeyButton.ButtonStyle.normal;
                     m_MapKeyInfoToKbLayout[newKeyInfo].Tag = null;
-                    ((Hotkey)(this.DataContext)).HotkeyKeyCode.KeyFlag = 0;
-                    ((Hotkey)(this.DataContext)).HotkeyKeyCode.KeyValue = 0;
+                    m_Hotkey.HotkeyKeyCode.KeyFlag = 0;
+                    m_Hotkey.HotkeyKeyCode.KeyValue = 0;
 
                 }
             }
@@ -502,10 +498,8 @@ namespace Hotkey_Config._1812_Keyboard_Layout
             {
                 m_Hotkey.DisabledKey.DisabledKeyInfo.ForEach((keyinfo) =>
                 {
-                    if (m_Hotkey.DisabledKey.DisabledKeyInfo.Contains(keyinfo))
+                    if (m_MapKeyInfoToKbLayout.ContainsKey((uint)keyinfo))
                     {
-                        // Every blocked key must have a button on this layout, or the indexer
-                        // throws.
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].RectBackground = __COLOR_BRUSH_DEFAULT__;
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].uxTextTextBlock.Foreground = __COLOR_BRUSH_WHITE__;
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].ChangeButtonStyle = KeyButton.ButtonStyle.normal;

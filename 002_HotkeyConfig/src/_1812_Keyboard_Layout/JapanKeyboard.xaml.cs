@@ -385,7 +385,6 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                     {
                         return true;
                     }
-                    return false; 
                 }                          
             }
             return false;
@@ -435,8 +434,8 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                     if (!ExistInDisabledKey(key))
                     {
                         UI_ChangeToNewHotkey(key, m_Hotkey.Type);
-                        ((Hotkey)this.DataContext).HotkeyKeyCode.KeyFlag  = (int)key >> 8;
-                        ((Hotkey)this.DataContext).HotkeyKeyCode.KeyValue = (key & 0xFF);
+                        m_Hotkey.HotkeyKeyCode.KeyFlag  = (int)key >> 8;
+                        m_Hotkey.HotkeyKeyCode.KeyValue = (key & 0xFF);
                     }
                 }
             }
@@ -450,8 +449,8 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                     m_MapKeyInfoToKbLayout[key].uxTextTextBlock.Foreground = __COLOR_BRUSH_WHITE__;
                     m_MapKeyInfoToKbLayout[key].ChangeButtonStyle = KeyButton.ButtonStyle.normal;
                     m_MapKeyInfoToKbLayout[key].Tag = null;
-                    ((Hotkey)this.DataContext).HotkeyKeyCode.KeyFlag = 0;
-                    ((Hotkey)this.DataContext).HotkeyKeyCode.KeyValue = 0;
+                    m_Hotkey.HotkeyKeyCode.KeyFlag = 0;
+                    m_Hotkey.HotkeyKeyCode.KeyValue = 0;
                 }
             }
 
@@ -486,7 +485,7 @@ namespace Hotkey_Config._1812_Keyboard_Layout
             if (((TextBox)(sender)).Text.Equals("CLEAR"))
             {
                 m_Hotkey.DisabledKey.DisabledKeyInfo.ForEach((int keyinfo) => {
-                    if (m_Hotkey.DisabledKey.DisabledKeyInfo.Contains(keyinfo))
+                    if (m_MapKeyInfoToKbLayout.ContainsKey((uint)keyinfo))
                     {
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].RectBackground = __COLOR_BRUSH_DEFAULT__;
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].uxTextTextBlock.Foreground = __COLOR_BRUSH_WHITE__;

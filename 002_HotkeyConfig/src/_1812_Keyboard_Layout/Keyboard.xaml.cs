@@ -392,13 +392,12 @@ namespace Hotkey_Config._1812_Keyboard_Layout
 
         private Boolean ExistInDisabledKey(uint KeyInfo)
         {
-            // Only the first hotkey of Disabled type is checked. Its list alone decides the
-            // result.
+            // Every hotkey of Disabled type is checked.
             foreach (Hotkey key in m_Setting.Profiles[m_Setting.SelectedProfileIndex].Hotkeys)
             {
                 if (key.Type == Hotkey.HotkeyType.Disabled)
                 {
-                    return key.DisabledKey.DisabledKeyInfo.Contains((int)KeyInfo);
+                    if (key.DisabledKey.DisabledKeyInfo.Contains((int)KeyInfo)) return true;
                 }
             }
 
@@ -455,8 +454,8 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                         UI_ChangeToNewHotkey(hotkeyKeyInfo, m_Hotkey.Type);
 
 
-                        ((Hotkey)this.DataContext).HotkeyKeyCode.KeyFlag = (int)(hotkeyKeyInfo >> 8);
-                        ((Hotkey)this.DataContext).HotkeyKeyCode.KeyValue = hotkeyKeyInfo & 0xFF;
+                        m_Hotkey.HotkeyKeyCode.KeyFlag = (int)(hotkeyKeyInfo >> 8);
+                        m_Hotkey.HotkeyKeyCode.KeyValue = hotkeyKeyInfo & 0xFF;
 
                     }
                 }
@@ -473,8 +472,8 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                     m_MapKeyInfoToKbLayout[hotkeyKeyInfo].ChangeButtonStyle = KeyButton.ButtonStyle.normal;
                     m_MapKeyInfoToKbLayout[hotkeyKeyInfo].Tag = null;
 
-                    ((Hotkey)this.DataContext).HotkeyKeyCode.KeyFlag = 0;
-                    ((Hotkey)this.DataContext).HotkeyKeyCode.KeyValue = 0;
+                    m_Hotkey.HotkeyKeyCode.KeyFlag = 0;
+                    m_Hotkey.HotkeyKeyCode.KeyValue = 0;
                 }
 
             }
@@ -501,12 +500,12 @@ namespace Hotkey_Config._1812_Keyboard_Layout
         {
             Console.WriteLine(m_Hotkey.DisabledKey.DisabledKeyInfo.Count);
             // The text "CLEAR" resets every blocked key to the default look and empties the list.
-            // Each listed value must be on the layout, or the indexer throws.
+            // Values not on the layout are skipped.
             if (((TextBox)sender).Text.Equals("CLEAR"))
             {
                 m_Hotkey.DisabledKey.DisabledKeyInfo.ForEach((keyinfo) =>
                 {
-                    if (m_Hotkey.DisabledKey.DisabledKeyInfo.Contains(keyinfo))
+                    if (m_MapKeyInfoToKbLayout.ContainsKey((uint)keyinfo))
                     {
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].RectBackground = __COLOR_BRUSH_DEFAULT__;
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].uxTextTextBlock.Foreground = __COLOR_BRUSH_WHITE__;

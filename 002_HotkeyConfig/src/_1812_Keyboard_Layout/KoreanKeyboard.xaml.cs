@@ -290,8 +290,7 @@ namespace Hotkey_Config._1812_Keyboard_Layout
         /// <returns></returns>
         bool ExistInDisabledKey(uint KeyInfo)
         {
-            // Only the first Disabled hotkey in the profile is consulted, since the loop returns
-            // on it whether or not the key is found.
+            // Every Disabled hotkey in the profile is consulted.
             foreach (var item in m_Setting.Profiles[m_Setting.SelectedProfileIndex].Hotkeys)
             {
                 if (item.Type == Hotkey.HotkeyType.Disabled)
@@ -299,10 +298,6 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                     if (item.DisabledKey.DisabledKeyInfo.Contains((int)KeyInfo))
                     {
                         return true;
-                    }
-                    else
-                    {
-                        return false;
                     }
                 }
             }
@@ -332,8 +327,8 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                     m_MapKeyInfoToKbLayout[key_info].ChangeButtonStyle = KeyButton.ButtonStyle.normal;
                     m_MapKeyInfoToKbLayout[key_info].Tag = null;
 
-                    (DataContext as Hotkey).HotkeyKeyCode.KeyFlag = 0;
-                    (DataContext as Hotkey).HotkeyKeyCode.KeyValue = 0;
+                    m_Hotkey.HotkeyKeyCode.KeyFlag = 0;
+                    m_Hotkey.HotkeyKeyCode.KeyValue = 0;
                 }
             }
             else
@@ -376,8 +371,8 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                         // is 32, which gives flag 0 and value 32.
                         UI_ChangeToNewHotkey(key_info, m_Hotkey.Type);
 
-                        (DataContext as Hotkey).HotkeyKeyCode.KeyFlag = (int)key_info >> 8;
-                        (DataContext as Hotkey).HotkeyKeyCode.KeyValue = key_info & 0xFF;
+                        m_Hotkey.HotkeyKeyCode.KeyFlag = (int)key_info >> 8;
+                        m_Hotkey.HotkeyKeyCode.KeyValue = key_info & 0xFF;
                     }
                 }
             }
@@ -455,9 +450,8 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                 m_Hotkey.DisabledKey.DisabledKeyInfo.ForEach(
                 (int keyinfo) => 
                 {
-                    if(m_Hotkey.DisabledKey.DisabledKeyInfo.Contains(keyinfo))
+                    if(m_MapKeyInfoToKbLayout.ContainsKey((uint)keyinfo))
                     {
-                        // Every blocked key must be a key of the map, or this indexer throws.
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].RectBackground = __COLOR_BRUSH_DEFAULT__;
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].uxTextTextBlock.Foreground = __COLOR_BRUSH_WHITE__;
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].ChangeButtonStyle = KeyButton.ButtonStyle.normal;

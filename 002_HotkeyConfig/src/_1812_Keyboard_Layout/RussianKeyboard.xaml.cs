@@ -338,8 +338,7 @@ namespace Hotkey_Config._1812_Keyboard_Layout
         }
         private bool ExistInDisabledKey(uint KeyInfo)
         {
-            // Only the first hotkey of type Disabled is examined. The method returns at that hotkey
-            // whether or not the code is found.
+            // Every hotkey of type Disabled is examined.
             foreach (Hotkey hk in m_Setting.Profiles[m_Setting.SelectedProfileIndex].Hotkeys)
             {
                 if (hk.Type == Hotkey.HotkeyType.Disabled)
@@ -348,7 +347,6 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                     {
                         return true;
                     }
-                    return false;
                 }
             }
 
@@ -379,8 +377,8 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                     m_MapKeyInfoToKbLayout[selected_keyinfo].ChangeButtonStyle = KeyButton.ButtonStyle.normal;
                     m_MapKeyInfoToKbLayout[selected_keyinfo].Tag = null;
 
-                    ((Hotkey)this.DataContext).HotkeyKeyCode.KeyFlag = 0;
-                    ((Hotkey)this.DataContext).HotkeyKeyCode.KeyValue = 0;
+                    m_Hotkey.HotkeyKeyCode.KeyFlag = 0;
+                    m_Hotkey.HotkeyKeyCode.KeyValue = 0;
                 }
             }
             // case (2) : change type of hotkey between macro or disabled
@@ -429,8 +427,8 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                         UI_ChangeToNewHotkey(selected_keyinfo, m_Hotkey.Type);
 
                         // change data(model)
-                        ((Hotkey)this.DataContext).HotkeyKeyCode.KeyFlag = (int)(selected_keyinfo >> 8);
-                        ((Hotkey)this.DataContext).HotkeyKeyCode.KeyValue = (selected_keyinfo & 0xFF);
+                        m_Hotkey.HotkeyKeyCode.KeyFlag = (int)(selected_keyinfo >> 8);
+                        m_Hotkey.HotkeyKeyCode.KeyValue = (selected_keyinfo & 0xFF);
                     }
                 }
             }
@@ -465,9 +463,8 @@ namespace Hotkey_Config._1812_Keyboard_Layout
             {
                 m_Hotkey.DisabledKey.DisabledKeyInfo.ForEach(keyinfo =>
                 {
-                    // This check always passes, because the items come from the same list being
-                    // walked.
-                    if (m_Hotkey.DisabledKey.DisabledKeyInfo.Contains(keyinfo))
+                    // Keys with no button on this layout are skipped.
+                    if (m_MapKeyInfoToKbLayout.ContainsKey((uint)keyinfo))
                     {
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].RectBackground = __COLOR_BRUSH_DEFAULT__;
                         m_MapKeyInfoToKbLayout[(uint)keyinfo].uxTextTextBlock.Foreground = __COLOR_BRUSH_WHITE__;

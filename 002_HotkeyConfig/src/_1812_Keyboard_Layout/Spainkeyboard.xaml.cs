@@ -380,10 +380,6 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                     {
                         return true;
                     }
-                    else
-                    {
-                        return false;
-                    }
 
                 }
             }
@@ -421,8 +417,8 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                     // The colour changes before the key code is written, and it uses
                     // m_UI_CurrentHotkeyKeyInfo to find the old key to clear.
                     this.UI_ChangeToNewHotkey(selectedKeyInfo, m_Hotkey.Type);
-                    (DataContext as Hotkey).HotkeyKeyCode.KeyFlag = (int)selectedKeyInfo >> 8;
-                    (DataContext as Hotkey).HotkeyKeyCode.KeyValue = selectedKeyInfo & 0x00FF; ;
+                    m_Hotkey.HotkeyKeyCode.KeyFlag = (int)selectedKeyInfo >> 8;
+                    m_Hotkey.HotkeyKeyCode.KeyValue = selectedKeyInfo & 0x00FF; ;
                 }
             }
             else if(m_Setting.Profiles[m_Setting.SelectedProfileIndex].Exist(
@@ -434,8 +430,8 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                 m_MapKeyInfoToKbLayout[selectedKeyInfo].ChangeButtonStyle = KeyButton.ButtonStyle.normal;
                 m_MapKeyInfoToKbLayout[selectedKeyInfo].Tag = null;
                 // Destroy hotkey
-                (DataContext as Hotkey).HotkeyKeyCode.KeyFlag = (int)HotkeyKeyCode.HotkeyKeyFlag.None;
-                (DataContext as Hotkey).HotkeyKeyCode.KeyValue = 0;
+                m_Hotkey.HotkeyKeyCode.KeyFlag = (int)HotkeyKeyCode.HotkeyKeyFlag.None;
+                m_Hotkey.HotkeyKeyCode.KeyValue = 0;
             }
             
             // Settings are saved after every click, including clicks that change nothing.
@@ -470,7 +466,7 @@ namespace Hotkey_Config._1812_Keyboard_Layout
                 m_Hotkey.DisabledKey.DisabledKeyInfo
                     .ForEach(keyinfo =>
                     {
-                        if (m_Hotkey.DisabledKey.DisabledKeyInfo.Contains(keyinfo))
+                        if (m_MapKeyInfoToKbLayout.ContainsKey((uint)keyinfo))
                         {
                             this.m_MapKeyInfoToKbLayout[(uint)keyinfo].RectBackground = this.__COLOR_BRUSH_DEFAULT__;
                             this.m_MapKeyInfoToKbLayout[(uint)keyinfo].uxTextTextBlock.Foreground = this.__COLOR_BRUSH_WHITE__;
