@@ -167,7 +167,7 @@ namespace HotkeyListener
             {
                 Debug.Log("IsAlreadyRunning == true && m_bGetElevated == false, then close this instance.", "");
 
-                this.Close();
+                EndThisInstance();
 
                 return;
             }
@@ -418,7 +418,8 @@ namespace HotkeyListener
         private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
 
-            int wp = wParam.ToInt32();
+            // ToInt32 throws for a 64-bit value, so the low 32 bits are taken.
+            int wp = (int)wParam.ToInt64();
 
             switch (msg)
             {
@@ -432,12 +433,10 @@ namespace HotkeyListener
                         ChangeHotkeyStatus();
 
 
-                        // The config window handle is looked up once and cached. It is told the
-                        // mode changed so it can refresh its status.
-                        if (m_hwnd_config == IntPtr.Zero)
-                        {
-                            m_hwnd_config = FindWindow(null, "Shortcut Manager");
-                        }
+                        // The config window handle is looked up on each press, because the tool
+                        // may have been closed or started again. It is told the mode changed so it
+                        // can refresh its status.
+                        m_hwnd_config = FindWindow(null, "Shortcut Manager");
 
                         if (m_hwnd_config != IntPtr.Zero)
                         {
@@ -461,14 +460,19 @@ namespace HotkeyListener
 
 
                     // On resume the profile and present flag are written to the controller again.
-                    // The icon shows off because the sets were unregistered at suspend and are not
-                    // registered again here.
+                    // The sets unregistered at suspend are registered again while the mode is on.
                     if (wp == __PBT_APMRESUMESUSPEND__)
                     {
                         Debug.Log("Resume from S3S4", "");
                         WriteToEC(m_Applied.Profile);
                         m_EcRamCtrl.Write_Mem_To_Tell_EC_THAT_AP_Present(true);
-                        notifyIcon.Icon = HotkeyListener.Properties.Resources.shortcut_manager_off;
+                        if (m_EcRamCtrl.IsHotkeyStatusON)
+                        {
+                            RegisterHotkeys();
+                            notifyIcon.Icon = HotkeyListener.Properties.Resources.shortcut_manager_on;
+                        }
+                        else
+                            notifyIcon.Icon = HotkeyListener.Properties.Resources.shortcut_manager_off;
                     }
 
                     if (wp == __PBT_APMSUSPEND__)
@@ -602,8 +606,13 @@ namespace HotkeyListener
                         // the end keys. The text replaces whatever was on the clipboard.
                         SendKeyInput(hotkeyPressed.Message.StartKeyValue, hotkeyPressed.Message.StartKeyFlag);
 
-                        System.Windows.Clipboard.SetText(hotkeyPressed.Message.MsgText);
-                        SendKeyCtrlV();
+                        // A clipboard held open by another program skips the paste.
+                        try
+                        {
+                            System.Windows.Clipboard.SetText(hotkeyPressed.Message.MsgText);
+                            SendKeyCtrlV();
+                        }
+                        catch (ExternalException) { }
 
                         SendKeyInput(hotkeyPressed.Message.EndKeyValue, hotkeyPressed.Message.EndKeyFlag);
                         break;

@@ -42,7 +42,7 @@ namespace SendKeyInput
         public UInt16 ScanCode;
         [FieldOffset(4)]
         public UInt32 Flags;
-        [FieldOffset(12)]
+        [FieldOffset(8)]
         public UInt32 Time;
         [FieldOffset(20)]
         public UInt32 Padding1;
