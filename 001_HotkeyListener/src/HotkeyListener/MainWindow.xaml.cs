@@ -102,7 +102,6 @@ namespace HotkeyListener
         string[] m_sArgs;
         EcRamCtrl m_EcRamCtrl;
         Applied m_Applied;
-        private IntPtr m_hwnd_config;
 
         HotkeyStatusWindow HSW = new HotkeyStatusWindow();
         NotifyIcon notifyIcon = new NotifyIcon();
@@ -436,11 +435,11 @@ namespace HotkeyListener
                         // The config window handle is looked up on each press, because the tool
                         // may have been closed or started again. It is told the mode changed so it
                         // can refresh its status.
-                        m_hwnd_config = FindWindow(null, "Shortcut Manager");
+                        IntPtr hwndConfig = FindWindow(null, "Shortcut Manager");
 
-                        if (m_hwnd_config != IntPtr.Zero)
+                        if (hwndConfig != IntPtr.Zero)
                         {
-                            PostMessage(m_hwnd_config, __WM_HOTKEY_CONFIG_STATUS__, IntPtr.Zero, IntPtr.Zero);
+                            PostMessage(hwndConfig, __WM_HOTKEY_CONFIG_STATUS__, IntPtr.Zero, IntPtr.Zero);
 
                         }
                     }
