@@ -11,7 +11,7 @@ using Hotkey_Config.Data;
 namespace Hotkey_Config._1812_Keyboard_Layout
 {
 	/// <summary>
-	/// Interaction logic for francekeyboard.xaml
+	/// Interaction logic for FranceKeyboard.xaml
 	/// </summary>
 	public partial class FranceKeyboard : UserControl
 	{

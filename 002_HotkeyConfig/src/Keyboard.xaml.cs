@@ -12,7 +12,7 @@ using System.Windows.Media;
 namespace Hotkey_Config
 {
     /// <summary>
-    /// Interaction logic for keyboard.xaml
+    /// Interaction logic for Keyboard.xaml
     /// </summary>
     public partial class Keyboard : UserControl
     {
