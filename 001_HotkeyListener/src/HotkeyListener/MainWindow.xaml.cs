@@ -265,7 +265,7 @@ namespace HotkeyListener
         {
             Debug.Log("Initializing tray icon", "");
 
-            notifyIcon.BalloonTipTitle = "Shortcut Manager " + Assembly.GetExecutingAssembly().GetName().Version.ToString(); ;
+            notifyIcon.BalloonTipTitle = "Shortcut Manager " + Assembly.GetExecutingAssembly().GetName().Version.ToString();
             notifyIcon.BalloonTipIcon = System.Windows.Forms.ToolTipIcon.None;
             notifyIcon.Text = "Shortcut Manager " + Assembly.GetExecutingAssembly().GetName().Version.ToString();
             notifyIcon.Icon = HotkeyListener.Properties.Resources.shortcut_manager_ap_icon;
@@ -411,7 +411,7 @@ namespace HotkeyListener
             HwndSource source = PresentationSource.FromVisual(this) as HwndSource;
 
             if (source != null)
-                source.RemoveHook((HwndSourceHook)WndProc);
+                source.RemoveHook(WndProc);
         }
 
         private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
@@ -425,7 +425,7 @@ namespace HotkeyListener
                 case WM_HOTKEY:
 
                     // Either the F15 toggle id or id base+10 flips the mode.
-                    if (wp == __HOTKEY_ID_BASE__ || wp == 0x500 + 10)
+                    if (wp == __HOTKEY_ID_BASE__ || wp == __HOTKEY_ID_BASE__ + 10)
                     {
                         Debug.Log("notify me about physical button is on", "");
 
@@ -443,7 +443,7 @@ namespace HotkeyListener
 
                         }
                     }
-                    else if (wp > __HOTKEY_ID_BASE__ && wp <= __HOTKEY_ID_BASE__ + 8)
+                    else if (wp > __HOTKEY_ID_BASE__ && wp <= __HOTKEY_ID_BASE__ + __MAX_OF_HOTKEY_SET__)
                     {
                         Debug.Log("F16 ~ F23  ==>  hotkeyset 1 ~ 8", "");
 
@@ -487,7 +487,7 @@ namespace HotkeyListener
                 // before registering so the keys act on the latest saved sets.
                 case __WM_HOTKEY_CONFIG_STATUS__:
 
-                    Debug.Log("otkey status change from Hotkey Config", "");
+                    Debug.Log("Hotkey status change from Hotkey Config", "");
 
                     if (m_EcRamCtrl.IsHotkeyStatusON)
                     {
