@@ -23,9 +23,9 @@ namespace Hotkey_Config.UC_Hotkey
         /// The pack URIs are built from the executing assembly's name, so these images must be
         /// resources of that assembly.
         /// </summary>
-        public MediaImaging.BitmapImage __COLOR_BRUSH_UNSELECTED_HOTKEY__ = new MediaImaging.BitmapImage(new Uri("/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/images/main_disable_bg_normal.png", UriKind.RelativeOrAbsolute));
-        public MediaImaging.BitmapImage __COLOR_BRUSH_SELECTED_HOTKEY__ = new MediaImaging.BitmapImage(new Uri("/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/images/main_disable_bg_focus.png", UriKind.RelativeOrAbsolute));
-        MediaImaging.BitmapImage __COLOR_MOUSE_OVER_ = new MediaImaging.BitmapImage(new Uri("/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/images/main_disable_bg_over.png", UriKind.RelativeOrAbsolute));
+        public MediaImaging.BitmapImage __BITMAPIMAGE_UNSELECTED_HOTKEY__ = new MediaImaging.BitmapImage(new Uri("/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/images/main_disable_bg_normal.png", UriKind.RelativeOrAbsolute));
+        public MediaImaging.BitmapImage __BITMAPIMAGE_SELECTED_HOTKEY__ = new MediaImaging.BitmapImage(new Uri("/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/images/main_disable_bg_focus.png", UriKind.RelativeOrAbsolute));
+        MediaImaging.BitmapImage __BITMAPIMAGE_MOUSE_OVER = new MediaImaging.BitmapImage(new Uri("/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/images/main_disable_bg_over.png", UriKind.RelativeOrAbsolute));
         MediaImaging.BitmapImage __BITMAPIMAGE_PRESS = new MediaImaging.BitmapImage(new Uri("/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/images/main_profile_bg_press.png", UriKind.RelativeOrAbsolute));
         public MediaImaging.BitmapImage __BITMAPIMAGE_FOCUS = new MediaImaging.BitmapImage(new Uri("/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/images/main_profile_bg_focus.png", UriKind.RelativeOrAbsolute));
         MediaImaging.BitmapImage __BITMAPIMAGE_OVER = new MediaImaging.BitmapImage(new Uri("/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/images/main_profile_bg_over.png", UriKind.RelativeOrAbsolute));
@@ -77,7 +77,7 @@ namespace Hotkey_Config.UC_Hotkey
                 // Up date the 'm_Setting.SelectedHotkyIndex' data.
                 if (m_Setting.SelectedHotkeyIndex == 0)
                 {
-                    uc_HotkeyDisabled.HotkeyDisabledGrid.Source = __COLOR_BRUSH_UNSELECTED_HOTKEY__;
+                    uc_HotkeyDisabled.HotkeyDisabledGrid.Source = __BITMAPIMAGE_UNSELECTED_HOTKEY__;
                     uc_HotkeyDisabled.HotkeyDisabledGrid.Tag = null;
                 }
                 else if (m_Setting.SelectedHotkeyIndex != 1)
@@ -214,7 +214,7 @@ namespace Hotkey_Config.UC_Hotkey
                     // Update UI and Hotkey that be pressed.
                     if (m_Setting.SelectedHotkeyIndex == 0)
                     {
-                        uc_HotkeyDisabled.HotkeyDisabledGrid.Source = __COLOR_BRUSH_UNSELECTED_HOTKEY__;
+                        uc_HotkeyDisabled.HotkeyDisabledGrid.Source = __BITMAPIMAGE_UNSELECTED_HOTKEY__;
                         uc_HotkeyDisabled.HotkeyDisabledGrid.Tag = null;
                     }
                     else if (m_Setting.SelectedHotkeyIndex != 0)
@@ -272,7 +272,7 @@ namespace Hotkey_Config.UC_Hotkey
             }
 
             // Switch on the UI of mine.
-            ((UC_HotkeyDisabled)sender).HotkeyDisabledGrid.Source = __COLOR_BRUSH_SELECTED_HOTKEY__;
+            ((UC_HotkeyDisabled)sender).HotkeyDisabledGrid.Source = __BITMAPIMAGE_SELECTED_HOTKEY__;
             uc_HotkeyDisabled.HotkeyDisabledGrid.Tag = true;
             // Get the profile datacontext.
             if (m_profile != null)
@@ -309,7 +309,7 @@ namespace Hotkey_Config.UC_Hotkey
 
         #endregion
 
-        private void uc_Hotkey_1_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void uc_Hotkey_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             UC_HotkeyItem sendUC = sender as UC_HotkeyItem;
             if (sendUC.Tag == null)
@@ -322,7 +322,7 @@ namespace Hotkey_Config.UC_Hotkey
             }
         }
 
-        private void uc_Hotkey_1_MouseLeave(object sender, MouseEventArgs e)
+        private void uc_Hotkey_MouseLeave(object sender, MouseEventArgs e)
         {
             UC_HotkeyItem sendUC = sender as UC_HotkeyItem;
             // A selected item (Tag false) keeps its focus image when the mouse leaves. A pressed
@@ -342,7 +342,7 @@ namespace Hotkey_Config.UC_Hotkey
             }
         }
 
-        private void uc_Hotkey_1_MouseEnter(object sender, MouseEventArgs e)
+        private void uc_Hotkey_MouseEnter(object sender, MouseEventArgs e)
         {
             UC_HotkeyItem sendUC = sender as UC_HotkeyItem;
             // Hover is shown only on idle items, so the press and focus images are not replaced.
@@ -358,7 +358,7 @@ namespace Hotkey_Config.UC_Hotkey
             // hover only affects it while it is not selected.
             if (uc_HotkeyDisabled.HotkeyDisabledGrid.Tag == null)
             {
-                uc_HotkeyDisabled.HotkeyDisabledGrid.Source = __COLOR_MOUSE_OVER_;
+                uc_HotkeyDisabled.HotkeyDisabledGrid.Source = __BITMAPIMAGE_MOUSE_OVER;
             }
         }
 
@@ -366,7 +366,7 @@ namespace Hotkey_Config.UC_Hotkey
         {
             if (uc_HotkeyDisabled.HotkeyDisabledGrid.Tag == null)
             {
-                uc_HotkeyDisabled.HotkeyDisabledGrid.Source = __COLOR_BRUSH_UNSELECTED_HOTKEY__;
+                uc_HotkeyDisabled.HotkeyDisabledGrid.Source = __BITMAPIMAGE_UNSELECTED_HOTKEY__;
             }
         }
 
