@@ -218,7 +218,7 @@ namespace Hotkey_Config.ActionTypeUC
                 if (DownUpType == 1)
                 {
                     //Fetch and process key name string.
-                    String strTmp = m_KI.GetKeyString(m_Macro.KeyValue[m_iKeyInputIndex], m_Macro.KeyFlag[m_iKeyInputIndex]).ToString();
+                    String strTmp = m_KI.GetKeyString(m_Macro.KeyValue[m_iKeyInputIndex], m_Macro.KeyFlag[m_iKeyInputIndex]);
 
                     // A name that is only "_" is kept as-is. Every other name has its underscores
                     // shown as spaces, so the "_" test below matches only that one name.
@@ -600,7 +600,7 @@ namespace Hotkey_Config.ActionTypeUC
                     gaps.Children[iKeyAfterRecordDataBind].Visibility = Visibility.Visible;
 
                     //Fetch and process key name string.
-                    String strTmp = m_KI.GetKeyString(m_Macro.KeyValue[i], m_Macro.KeyFlag[i]).ToString();
+                    String strTmp = m_KI.GetKeyString(m_Macro.KeyValue[i], m_Macro.KeyFlag[i]);
 
                     if (!strTmp.Equals("_"))
                         strTmp = strTmp.Replace("_", " ");
@@ -676,11 +676,11 @@ namespace Hotkey_Config.ActionTypeUC
             {
                 // Takes the column from the third part of the box name, so "tbox_st_3" gives 3.
                 // Boxes beyond the recorded keys leave the previous editing index in place.
-                int CE = Convert.ToInt32(((TextBox)sender).Name.Split('_')[2]);
+                int iEditedKeyIndex = Convert.ToInt32(((TextBox)sender).Name.Split('_')[2]);
 
-                if (CE < m_iKeyInput.Count)
+                if (iEditedKeyIndex < m_iKeyInput.Count)
                 {
-                    m_iCurrentEditingKeyIndex = CE;
+                    m_iCurrentEditingKeyIndex = iEditedKeyIndex;
                 }
             }
 
